@@ -1,0 +1,9 @@
+namespace AppUpdaterC
+{
+    public delegate void ShowHandler();
+
+    public interface IAppUpdater
+    {
+        bool Update();
+    }
+}
