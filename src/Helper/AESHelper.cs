@@ -238,7 +238,7 @@ namespace AppUpdaterC.Helper
                 for (int i = 0; i < aesKeyLength; i++)
                 {
                     rng.GetBytes(buffer);
-                    int j = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)(chars.Length - 1));
+                    int j = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)chars.Length);
                     returnStr += chars.Substring(j, 1);
                 }
             }
@@ -255,7 +255,7 @@ namespace AppUpdaterC.Helper
                 for (int i = 0; i < keyLength; i++)
                 {
                     rng.GetBytes(buffer);
-                    int j = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)(chars.Length - 1));
+                    int j = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)chars.Length);
                     returnStr += chars.Substring(j, 1);
                 }
             }
