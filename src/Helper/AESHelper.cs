@@ -123,14 +123,14 @@ namespace AppUpdaterC.Helper
             byte[] toEncryptArray = Encoding.UTF8.GetBytes(str);
 
 
-            RijndaelManaged rDel = new RijndaelManaged
+            using RijndaelManaged rDel = new RijndaelManaged
             {
                 Key = keyArray, //秘钥
                 Mode = System.Security.Cryptography.CipherMode.ECB, //加密模式
                 Padding = System.Security.Cryptography.PaddingMode.PKCS7,//填充模式
                 IV = System.Text.Encoding.UTF8.GetBytes(Iv),  //偏移量  
             };
-            System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateEncryptor();
+            using System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateEncryptor();
             byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
             return Convert.ToBase64String(resultArray, 0, resultArray.Length);
@@ -147,14 +147,14 @@ namespace AppUpdaterC.Helper
             //分组加密算法
             byte[] keyArray = Encoding.UTF8.GetBytes(key);
             byte[] toEncryptArray = Convert.FromBase64String(str);
-            RijndaelManaged rDel = new RijndaelManaged
+            using RijndaelManaged rDel = new RijndaelManaged
             {
                 Key = keyArray, //秘钥
                 Mode = System.Security.Cryptography.CipherMode.ECB, //加密模式
                 Padding = System.Security.Cryptography.PaddingMode.PKCS7,//填充模式
                 IV = Encoding.UTF8.GetBytes(Iv),  //  偏移量
             };
-            System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
+            using System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
 
             byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
@@ -171,13 +171,13 @@ namespace AppUpdaterC.Helper
         public static string Encrypt_MD5_Key(string str, string key)
         {
 
-            MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
+            using MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
             byte[] t = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
 
             byte[] keyArray = t;
             byte[] toEncryptArray = Encoding.UTF8.GetBytes(str);
 
-            RijndaelManaged rDel = new RijndaelManaged
+            using RijndaelManaged rDel = new RijndaelManaged
             {
                 Key = keyArray, //秘钥
                 Mode = System.Security.Cryptography.CipherMode.ECB, //加密模式
@@ -185,7 +185,7 @@ namespace AppUpdaterC.Helper
                 IV = System.Text.Encoding.UTF8.GetBytes(Iv),  //偏移量  
 
             };
-            System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateEncryptor();
+            using System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateEncryptor();
             byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
             return Convert.ToBase64String(resultArray, 0, resultArray.Length);
@@ -199,19 +199,19 @@ namespace AppUpdaterC.Helper
         /// <returns>解密后的字符串</returns>
         public static string Decrypt_MD5_Key(string str, string key)
         {
-            MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
+            using MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
             byte[] t = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
 
             byte[] keyArray = t;
             byte[] toEncryptArray = Convert.FromBase64String(str);
-            RijndaelManaged rDel = new RijndaelManaged
+            using RijndaelManaged rDel = new RijndaelManaged
             {
                 Key = keyArray, //秘钥
                 Mode = System.Security.Cryptography.CipherMode.ECB, //加密模式
                 Padding = System.Security.Cryptography.PaddingMode.PKCS7,//填充模式
                 IV = System.Text.Encoding.UTF8.GetBytes(Iv),  //  偏移量
             };
-            System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
+            using System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
 
             byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
@@ -284,7 +284,7 @@ namespace AppUpdaterC.Helper
                 aes.IV = GetKey(iv_bytes);
                 aes.Mode = CipherMode.CBC;
                 aes.Padding = PaddingMode.PKCS7;
-                ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
+                using ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
                 using (MemoryStream ms = new MemoryStream())
                 {
                     using (CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
@@ -315,7 +315,7 @@ namespace AppUpdaterC.Helper
                 aes.IV = GetKey(iv_bytes);
                 aes.Padding = PaddingMode.PKCS7;
 
-                ICryptoTransform decryptor = aes.CreateDecryptor();
+                using ICryptoTransform decryptor = aes.CreateDecryptor();
                 using (MemoryStream encryptedStream = new MemoryStream())
                 {
                     using (CryptoStream decryptStream = new CryptoStream(encryptedStream, decryptor, CryptoStreamMode.Write))
@@ -353,6 +353,10 @@ namespace AppUpdaterC.Helper
                 }
             }
 
+            if (keyBytes.Length > 32)
+            {
+                Array.Resize(ref keyBytes, 32); //256 bits, the largest AES key
+            }
 
             return keyBytes;
         }
