@@ -172,9 +172,7 @@ namespace AppUpdaterC.Helper
         {
 
             using MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
-            byte[] t = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
-
-            byte[] keyArray = t;
+            byte[] keyArray = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
             byte[] toEncryptArray = Encoding.UTF8.GetBytes(str);
 
             using RijndaelManaged rDel = new RijndaelManaged
@@ -200,9 +198,7 @@ namespace AppUpdaterC.Helper
         public static string Decrypt_MD5_Key(string str, string key)
         {
             using MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
-            byte[] t = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
-
-            byte[] keyArray = t;
+            byte[] keyArray = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
             byte[] toEncryptArray = Convert.FromBase64String(str);
             using RijndaelManaged rDel = new RijndaelManaged
             {
@@ -336,7 +332,6 @@ namespace AppUpdaterC.Helper
             if (keyBytes.Length == 0)
             {
                 byte[] data = new byte[1 * lengthOfKey];
-                int i = BitConverter.ToInt32(data, 0);
                 Array.Copy(keyBytes, 0, data, 0, keyBytes.Length);
 
                 keyBytes = data;
@@ -346,7 +341,6 @@ namespace AppUpdaterC.Helper
                 if (keyBytes.Length % lengthOfKey != 0)
                 {
                     byte[] data = new byte[(keyBytes.Length / lengthOfKey + (keyBytes.Length % lengthOfKey != 0 ? 1 : 0)) * lengthOfKey];
-                    int i = BitConverter.ToInt32(data, 0);
                     Array.Copy(keyBytes, 0, data, 0, keyBytes.Length);
 
                     keyBytes = data;
