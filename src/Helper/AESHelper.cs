@@ -146,7 +146,7 @@ namespace AppUpdaterC.Helper
         {
             //分组加密算法
             byte[] keyArray = Encoding.UTF8.GetBytes(key);
-            byte[] toEncryptArray = Convert.FromBase64String(str);
+            byte[] toDecryptArray = Convert.FromBase64String(str);
             using RijndaelManaged rDel = new RijndaelManaged
             {
                 Key = keyArray, //秘钥
@@ -156,7 +156,7 @@ namespace AppUpdaterC.Helper
             };
             using System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
 
-            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 
             return System.Text.Encoding.UTF8.GetString(resultArray);
         }
@@ -199,7 +199,7 @@ namespace AppUpdaterC.Helper
         {
             using MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
             byte[] keyArray = m.ComputeHash(Encoding.GetEncoding("UTF-8").GetBytes(key));
-            byte[] toEncryptArray = Convert.FromBase64String(str);
+            byte[] toDecryptArray = Convert.FromBase64String(str);
             using RijndaelManaged rDel = new RijndaelManaged
             {
                 Key = keyArray, //秘钥
@@ -209,7 +209,7 @@ namespace AppUpdaterC.Helper
             };
             using System.Security.Cryptography.ICryptoTransform cTransform = rDel.CreateDecryptor();
 
-            byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 
             return System.Text.Encoding.UTF8.GetString(resultArray);
         }
@@ -312,13 +312,13 @@ namespace AppUpdaterC.Helper
                 aes.Padding = PaddingMode.PKCS7;
 
                 using ICryptoTransform decryptor = aes.CreateDecryptor();
-                using (MemoryStream encryptedStream = new MemoryStream())
+                using (MemoryStream decryptedStream = new MemoryStream())
                 {
-                    using (CryptoStream decryptStream = new CryptoStream(encryptedStream, decryptor, CryptoStreamMode.Write))
+                    using (CryptoStream decryptStream = new CryptoStream(decryptedStream, decryptor, CryptoStreamMode.Write))
                     {
                         decryptStream.Write(cipher_bytes, 0, cipher_bytes.Length);
                         decryptStream.FlushFinalBlock();
-                        byte[] bytes = encryptedStream.ToArray();
+                        byte[] bytes = decryptedStream.ToArray();
                         return Encoding.UTF8.GetString(bytes);
                     }
                 }
